@@ -1,0 +1,12 @@
+namespace App.ResourceLoading {
+    internal partial class Base64Decoder {
+        /// <summary>
+        /// Input must be valid Base64 or FromBase64String throws FormatException.
+        /// </summary>
+        internal static string DecodeBase64ToText(string e) {
+            byte[] r = System.Convert.FromBase64String(e);
+            // Bytes are read as UTF-16 little-endian, two bytes per character.
+            return System.Text.Encoding.Unicode.GetString(r, 0, r.Length);
+        }
+    }
+}
