@@ -48,6 +48,30 @@ namespace Civil3DIL
                 doc.Editor.WriteMessage("TortadorCivil1");
             }
         }
+
+        [CommandMethod("O.Civil3d", "SupportWall", "SupportWall", CommandFlags.Modal)]
+        public void SupportWall()
+        {
+            Calculation.SupportWallCMD.ExecuteSupportWallCMD();
+        }
+
+        [CommandMethod("O.Civil3d", "RailSlopUpdate", "RailSlopUpdate", CommandFlags.Modal)]
+        public void RailSlopUpdate()
+        {
+            RailSlop.CMD.ExecuteRailSlopUpdateCMD();
+        }
+
+        [CommandMethod("O.Civil3d", "ObjectsToProfile", "ObjectsToProfile", CommandFlags.Modal)]
+        public void ObjectsToProfile()
+        {
+            Civil3DIL.ObjectsToProfile.CMD.ExecuteCMD();
+        }
+
+        [CommandMethod("O.Civil3d", "RoadElevation", "RoadElevation", CommandFlags.Modal)]
+        public void RoadElevation()
+        {
+            CorridorElevation.CMD.ExecuteCMD();
+        }
     }
 
 
