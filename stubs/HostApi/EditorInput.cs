@@ -30,7 +30,7 @@ namespace Autodesk.AutoCAD.EditorInput
         {
             while (true)
             {
-                Console.Write(options.Message + ": ");
+                Console.Write(options.Message);
                 string pick = Console.In.ReadLine()?.Trim();
                 if (string.IsNullOrEmpty(pick))
                 {
