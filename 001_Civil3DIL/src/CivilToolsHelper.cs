@@ -391,9 +391,7 @@ string cExtLink, string cLayer, double textHeight, List<string> SubAssList, bool
                 }
                 else
                 {
-                    // IndexOf > 0 excludes a match at position 0, so a list entry that starts with
-                    // the name does not count.
-                    if (cComp.IndexOf(cSubName) > 0)
+                    if (cComp.IndexOf(cSubName) >= 0)
                     {
                         retValue = true;
                         break;
