@@ -1,4 +1,5 @@
-// Stand-in for the host's API (Autodesk.AutoCAD.Colors): an indexed colour.
+// Stand-in for the host's API (Autodesk.AutoCAD.Colors): a colour; nothing is drawn here, so it
+// keeps no value.
 namespace Autodesk.AutoCAD.Colors
 {
     public enum ColorMethod
@@ -8,16 +9,9 @@ namespace Autodesk.AutoCAD.Colors
 
     public class Color
     {
-        private Color(short colorIndex)
-        {
-            ColorIndex = colorIndex;
-        }
-
-        public short ColorIndex { get; }
-
         public static Color FromColorIndex(ColorMethod colorMethod, short colorIndex)
         {
-            return new Color(colorIndex);
+            return new Color();
         }
     }
 }

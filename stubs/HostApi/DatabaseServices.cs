@@ -261,7 +261,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public object Value { get; }
     }
 
-    public class ResultBuffer : IEnumerable
+    public class ResultBuffer
     {
         private readonly List<TypedValue> _values = new List<TypedValue>();
 
@@ -273,11 +273,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void Add(TypedValue value) => _values.Add(value);
 
         public ResultBufferEnumerator GetEnumerator() => new ResultBufferEnumerator(_values.GetEnumerator());
-
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public class ResultBufferEnumerator : IEnumerator
+    public class ResultBufferEnumerator
     {
         private List<TypedValue>.Enumerator _inner;
 
@@ -288,10 +286,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public TypedValue Current => _inner.Current;
 
-        object IEnumerator.Current => Current;
-
         public bool MoveNext() => _inner.MoveNext();
-
-        public void Reset() => throw new NotSupportedException();
     }
 }

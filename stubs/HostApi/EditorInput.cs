@@ -64,7 +64,7 @@ namespace Autodesk.AutoCAD.EditorInput
             Message = message;
         }
 
-        public string Message { get; }
+        internal string Message { get; }
         internal string RejectMessage { get; private set; }
 
         public void SetRejectMessage(string message) => RejectMessage = message;

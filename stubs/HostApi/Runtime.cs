@@ -21,9 +21,7 @@ namespace Autodesk.AutoCAD.Runtime
     {
         public CommandMethodAttribute(string groupName, string globalName, string localizedNameId, CommandFlags flags)
         {
-            GroupName = groupName;
             GlobalName = globalName;
-            Flags = flags;
         }
 
         public CommandMethodAttribute(string groupName, string globalName, CommandFlags flags)
@@ -31,9 +29,7 @@ namespace Autodesk.AutoCAD.Runtime
         {
         }
 
-        public string GroupName { get; }
         public string GlobalName { get; }
-        public CommandFlags Flags { get; }
     }
 
     [AttributeUsage(AttributeTargets.Method)]
