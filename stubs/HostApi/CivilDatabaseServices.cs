@@ -8,11 +8,12 @@ using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.Civil.DatabaseServices
 {
-    public class CorridorCollection : IDisposable
+    /// <summary>The ids of one kind of object in the drawing.</summary>
+    public abstract class DrawingObjectCollection : IDisposable
     {
-        private readonly List<ObjectId> _ids;
+        protected readonly List<ObjectId> _ids;
 
-        internal CorridorCollection(List<ObjectId> ids)
+        internal DrawingObjectCollection(List<ObjectId> ids)
         {
             _ids = ids;
         }
@@ -20,6 +21,17 @@ namespace Autodesk.Civil.DatabaseServices
         public int Count => _ids.Count;
 
         public ObjectId this[int index] => _ids[index];
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public class CorridorCollection : DrawingObjectCollection
+    {
+        internal CorridorCollection(List<ObjectId> ids) : base(ids)
+        {
+        }
 
         public ObjectId this[string name]
         {
@@ -29,26 +41,11 @@ namespace Autodesk.Civil.DatabaseServices
                 return found.Length > 0 ? found[0] : throw new ArgumentException("No corridor named " + name + ".");
             }
         }
-
-        public void Dispose()
-        {
-        }
     }
 
-    public class SubassemblyCollection : IDisposable
+    public class SubassemblyCollection : DrawingObjectCollection
     {
-        private readonly List<ObjectId> _ids;
-
-        internal SubassemblyCollection(List<ObjectId> ids)
-        {
-            _ids = ids;
-        }
-
-        public int Count => _ids.Count;
-
-        public ObjectId this[int index] => _ids[index];
-
-        public void Dispose()
+        internal SubassemblyCollection(List<ObjectId> ids) : base(ids)
         {
         }
     }
