@@ -49,11 +49,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Database(string filename)
         {
             Filename = filename;
-            BlockTableId = AddDBObject(new BlockTable());
-            LayerTableId = AddDBObject(new LayerTable());
+            var blockTable = new BlockTable();
+            var layerTable = new LayerTable();
+            BlockTableId = AddDBObject(blockTable);
+            LayerTableId = AddDBObject(layerTable);
             RegAppTableId = AddDBObject(new RegAppTable());
-            ((BlockTable)BlockTableId.GetObject(OpenMode.ForWrite)).Add(new BlockTableRecord { Name = BlockTableRecord.ModelSpace });
-            ((LayerTable)LayerTableId.GetObject(OpenMode.ForWrite)).Add(new LayerTableRecord { Name = "0" });
+            blockTable.Add(new BlockTableRecord { Name = BlockTableRecord.ModelSpace });
+            layerTable.Add(new LayerTableRecord { Name = "0" });
         }
 
         public string Filename { get; }
