@@ -37,9 +37,12 @@ namespace Tests
             Assert.DoesNotContain("Error", Run("RailSlopUpdate", "Main Corridor\n"));
             Assert.DoesNotContain("Error", Run("RailSlopUpdate"));
 
-            // A missing slope at the last station of the second baseline is reached and fails.
+            // A station without a slope is passed over; one that is not a number, at the last
+            // station of the second baseline, is reached and fails.
             var corridor = (Corridor)CivilApplication.ActiveDocument.CorridorCollection["Main Corridor"].GetObject(OpenMode.ForRead);
-            corridor.Baselines[1].BaselineRegions[0].AppliedAssemblies.Last().GetAppliedSubassemblies()[0].Parameters[1].ValueAsObject = null;
+            corridor.Baselines[0].BaselineRegions[0].AppliedAssemblies[0].GetAppliedSubassemblies()[0].Parameters[1].ValueAsObject = null;
+            Assert.DoesNotContain("Error", Run("RailSlopUpdate", "Main Corridor\n"));
+            corridor.Baselines[1].BaselineRegions[0].AppliedAssemblies.Last().GetAppliedSubassemblies()[0].Parameters[1].ValueAsObject = "steep";
             Assert.Contains("Error", Run("RailSlopUpdate", "Main Corridor\n"));
         }
 

@@ -58,12 +58,10 @@ namespace Civil3DIL.RailSlop.ViewModel
                     var railSlopeAS=subAssemblies[0];
                     var parametrName = railSlopeAS.Parameters[1].KeyName;
                     var parametrValue = railSlopeAS.Parameters[1].ValueAsObject;
-                    // The cast throws when the value is null or not a boxed double, so the null
-                    // test below is reached only with a value already present.
-                    var value = (double) parametrValue;
 
                     if (parametrValue != null)
                     {
+                        var value = (double) parametrValue;
                         var pavement = subAssemblies[1];
                         var pavementBase = subAssemblies[2];
                     }
