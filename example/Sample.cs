@@ -55,11 +55,11 @@ namespace Example
             return corridor;
         }
 
-        /// <summary>Along its own alignment: one region from 0 to 100, with an assembly every 25.</summary>
+        /// <summary>Along its own alignment and profile: one region from 0 to 100, with an assembly every 25.</summary>
         private static Baseline Baseline(Database db, string name, double northing, ObjectId[] subassemblies)
         {
             var alignment = new Alignment { Name = "Alignment - " + name, StartPoint = new Point3d(0, northing, 0), EndingStation = 100, StationIndexIncrement = 25 };
-            var baseline = new Baseline { AlignmentId = Add(db, alignment) };
+            var baseline = new Baseline { AlignmentId = Add(db, alignment), ProfileId = Add(db, new Entity { Name = "Profile - " + name }) };
             var region = new BaselineRegion { StartStation = 0, EndStation = 100 };
             for (double station = 0; station <= 100; station += 25)
             {
