@@ -37,10 +37,12 @@ namespace Tests
             Assert.DoesNotContain("Error", Run("RailSlopUpdate", "Main Corridor\n"));
             Assert.DoesNotContain("Error", Run("RailSlopUpdate"));
 
-            // A station without a slope is passed over; one that is not a number, at the last
-            // station of the second baseline, is reached and fails.
+            // A station without a slope, or with fewer than three subassemblies, is passed over;
+            // one that is not a number, at the last station of the second baseline, is reached and
+            // fails.
             var corridor = (Corridor)CivilApplication.ActiveDocument.CorridorCollection["Main Corridor"].GetObject(OpenMode.ForRead);
             corridor.Baselines[0].BaselineRegions[0].AppliedAssemblies[0].GetAppliedSubassemblies()[0].Parameters[1].ValueAsObject = null;
+            corridor.Baselines[0].BaselineRegions[0].AppliedAssemblies[1].GetAppliedSubassemblies().RemoveAt(2);
             Assert.DoesNotContain("Error", Run("RailSlopUpdate", "Main Corridor\n"));
             corridor.Baselines[1].BaselineRegions[0].AppliedAssemblies.Last().GetAppliedSubassemblies()[0].Parameters[1].ValueAsObject = "steep";
             Assert.Contains("Error", Run("RailSlopUpdate", "Main Corridor\n"));
@@ -57,8 +59,11 @@ namespace Tests
             Assert.Equal("<NONE>", viewModel.SelectedExcludeLink);
             Assert.Equal("SEC_ELEV", viewModel.CurrentLayer);
 
+            // Opened again inside a caller's transaction, it leaves that transaction open.
+            Transaction outer = TransactionManager.StartTransaction();
             new MainViewModel();
             Assert.Single(Layers(), "SEC_ELEV");
+            Assert.Same(outer, TransactionManager.TopTransaction);
         }
 
         [Fact]
@@ -97,7 +102,18 @@ namespace Tests
             // A list entry that holds the subassembly's name matches it when names may be partial.
             CivilToolsHelper.CorridorElevations("Main Corridor", "Datum", "<NONE>", "ELEV_PART", 1, new List<string> { "Pavement" }, false);
             Assert.Contains("ELEV_PART", Layers());
+
+            // Inside a caller's transaction, which stays open, stations a little off a whole
+            // increment through floating-point noise are still sampled.
+            var ramp = (Corridor)CivilApplication.ActiveDocument.CorridorCollection["Ramp Corridor"].GetObject(OpenMode.ForRead);
+            ramp.Baselines[0].BaselineRegions[0].AppliedAssemblies.ForEach(a => a.Station += 1e-12);
+            Transaction outer = TransactionManager.StartTransaction();
+            CivilToolsHelper.CorridorElevations("Ramp Corridor", "Datum", "<NONE>", "ELEV_NOISE", 1, SubassemblyNames, true);
+            Assert.Contains("ELEV_NOISE", Layers());
+            Assert.Same(outer, TransactionManager.TopTransaction);
         }
+
+        private static TransactionManager TransactionManager => Application.DocumentManager.MdiActiveDocument.Database.TransactionManager;
 
         private static IEnumerable<string> Layers() => Names(Application.DocumentManager.MdiActiveDocument.Database.LayerTableId);
 

@@ -27,8 +27,8 @@ namespace Civil3DIL
             bool bOpenedtrans = false;
             try
             {
-                // Reuses an enclosing transaction when one is open, and commits only a transaction
-                // it started itself, so a caller's transaction is never committed early.
+                // Reuses an enclosing transaction when one is open, and commits and disposes only a
+                // transaction it started itself, so a caller's transaction is never ended early.
                 if (Autodesk.AutoCAD.ApplicationServices.Core.
                     Application.DocumentManager.MdiActiveDocument.Database.
                     TransactionManager.TopTransaction != null)
@@ -44,7 +44,7 @@ namespace Civil3DIL
                     TransactionManager.StartTransaction();
                     bOpenedtrans = true;
                 }
-                using (tr)
+                using (bOpenedtrans ? tr : null)
                 {
 
                     BlockTable blockTable = tr.GetObject(Autodesk.AutoCAD.ApplicationServices.Core.
@@ -88,12 +88,12 @@ namespace Civil3DIL
                                         for (int cX = baselineRegion.AppliedAssemblies.Count; aa < cX; aa++)
                                         {
                                             double aac = (double)applAssStatA[aa];
-                                            // Scaling by 100 compares stations to two decimal
-                                            // places, e.g. station 250.00 with increment 25 gives
-                                            // 25000 % 2500 = 0. Floating-point noise in a station
-                                            // makes the remainder nonzero and skips that section.
-                                            double aacx = aac * 100;
-                                            double aacy = dGenerateOffset * 100;
+                                            // Scaling by 100 and rounding compares stations to
+                                            // two decimal places, e.g. station 250.00 with
+                                            // increment 25 gives 25000 % 2500 = 0, so
+                                            // floating-point noise in a station is ignored.
+                                            double aacx = Math.Round(aac * 100);
+                                            double aacy = Math.Round(dGenerateOffset * 100);
                                             double aacz = aacx % aacy;
 
                                             if (aacz == 0)
@@ -114,7 +114,6 @@ namespace Civil3DIL
                                         }
                                         baselineRegion.Dispose();
                                     }
-                                    baselines.Dispose();
                                     baseline.Dispose();
                                 }
                                 baselines.Dispose();
@@ -340,7 +339,7 @@ string cExtLink, string cLayer, double textHeight, List<string> SubAssList, bool
                 TransactionManager.StartTransaction();
                 bOpenedtrans = true;
             }
-            using (tr)
+            using (bOpenedtrans ? tr : null)
             {
                 RegAppTable rt = (RegAppTable)tr.GetObject(Autodesk.AutoCAD.ApplicationServices.Core.
                       Application.DocumentManager.MdiActiveDocument.Database.
@@ -497,7 +496,7 @@ string cExtLink, string cLayer, double textHeight, List<string> SubAssList, bool
                     isOpenedNewTransaction = true;
                 }
 
-                using (tr)
+                using (isOpenedNewTransaction ? tr : null)
                 {
                     // Open the Layer table for read
                     LayerTable acLyrTbl;

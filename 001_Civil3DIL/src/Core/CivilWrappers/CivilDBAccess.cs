@@ -21,7 +21,8 @@ namespace Civil3DIL.Core.CivilWrappers
             var transactionCommit = false;
             // When an outer transaction is already running, this call does not commit and the
             // caller decides whether the text is kept.
-            using (var tr = GetTransaction(ref transactionCommit))
+            var tr = GetTransaction(ref transactionCommit);
+            using (transactionCommit ? tr : null)
             {
                 var currentDrawing = Application.DocumentManager.MdiActiveDocument.Database;
                 var blockTable = tr.GetObject(currentDrawing.BlockTableId, OpenMode.ForRead) as BlockTable;
@@ -42,7 +43,8 @@ namespace Civil3DIL.Core.CivilWrappers
         public ResultBuffer CreateXData(string appName, List<string> args)
         {
             var transactionCommit = false;
-            using (var tr = GetTransaction(ref transactionCommit))
+            var tr = GetTransaction(ref transactionCommit);
+            using (transactionCommit ? tr : null)
             {
                 var db = HostApplicationServices.WorkingDatabase;
                 var regAppTableObj = (RegAppTable)tr.GetObject(db.RegAppTableId, OpenMode.ForRead);
@@ -108,7 +110,8 @@ namespace Civil3DIL.Core.CivilWrappers
                 ObjectId[] objectIds = psr.Value.GetObjectIds();
                 Database db = Application.DocumentManager.MdiActiveDocument.Database;
                 var transactionCommit = false;
-                using (var tr = GetTransaction(ref transactionCommit))
+                var tr = GetTransaction(ref transactionCommit);
+                using (transactionCommit ? tr : null)
                 {
                     foreach (ObjectId id in objectIds)
                     {
@@ -138,7 +141,8 @@ namespace Civil3DIL.Core.CivilWrappers
         {
             List<string> fileLayerList = new List<string>();
             var transactionCommit = false;
-            using (var tr = GetTransaction(ref transactionCommit))
+            var tr = GetTransaction(ref transactionCommit);
+            using (transactionCommit ? tr : null)
             {
                 var lyrDictionary = tr.GetObject(Application.DocumentManager.MdiActiveDocument.Database.LayerTableId, OpenMode.ForRead) as LayerTable;
                 foreach (var layerId in lyrDictionary)
@@ -157,7 +161,8 @@ namespace Civil3DIL.Core.CivilWrappers
         public void CreateLayer(string name, int colorNum = 7, bool isFrozen = false)
         {
             var transactionCommit = false;
-            using (var tr = GetTransaction(ref transactionCommit))
+            var tr = GetTransaction(ref transactionCommit);
+            using (transactionCommit ? tr : null)
             {
                 LayerTable acLyrTbl;
                 acLyrTbl = tr.GetObject(Application.DocumentManager.MdiActiveDocument.Database.LayerTableId, OpenMode.ForRead) as LayerTable;
@@ -193,7 +198,8 @@ namespace Civil3DIL.Core.CivilWrappers
         {
             object obj = new object();
             var transactionCommit = false;
-            using (var tr = GetTransaction(ref transactionCommit))
+            var tr = GetTransaction(ref transactionCommit);
+            using (transactionCommit ? tr : null)
             {
                 obj = oId.GetObject(mode);
                 if (transactionCommit)
@@ -208,7 +214,8 @@ namespace Civil3DIL.Core.CivilWrappers
         {
             List<string> linkCodes = new List<string>();
             var transactionCommit = false;
-            using (var tr = GetTransaction(ref transactionCommit))
+            var tr = GetTransaction(ref transactionCommit);
+            using (transactionCommit ? tr : null)
             {
 
                 foreach (var item in subAssemblyList)
@@ -242,7 +249,8 @@ namespace Civil3DIL.Core.CivilWrappers
         {
             List<Corridor> corridors = new List<Corridor>();
             var transactionCommit = false;
-            using (var tr = GetTransaction(ref transactionCommit))
+            var tr = GetTransaction(ref transactionCommit);
+            using (transactionCommit ? tr : null)
             {
 
                 var civilDoc = CivilApplication.ActiveDocument;
@@ -271,7 +279,8 @@ namespace Civil3DIL.Core.CivilWrappers
         {
             Entity entity = null;
             var transactionCommit = false;
-            using (var tr = GetTransaction(ref transactionCommit))
+            var tr = GetTransaction(ref transactionCommit);
+            using (transactionCommit ? tr : null)
             {
                 var doc = Application.DocumentManager.MdiActiveDocument;
                 var editor = doc.Editor;
@@ -302,7 +311,8 @@ namespace Civil3DIL.Core.CivilWrappers
         {
             List<ProfileView> profileViews = new List<ProfileView>();
             var transactionCommit = false;
-            using (var tr = GetTransaction(ref transactionCommit))
+            var tr = GetTransaction(ref transactionCommit);
+            using (transactionCommit ? tr : null)
             {
                 var doc = Application.DocumentManager.MdiActiveDocument;
                 var editor = doc.Editor;
@@ -338,7 +348,8 @@ namespace Civil3DIL.Core.CivilWrappers
             List<Subassembly> subassemblies = new List<Subassembly>();
             List<ObjectId> addedObjectIDs = new List<ObjectId>();
             var transactionCommit = false;
-            using (var tr = GetTransaction(ref transactionCommit))
+            var tr = GetTransaction(ref transactionCommit);
+            using (transactionCommit ? tr : null)
             {
                 foreach (var corridorId in cooridorsIds)
                 {
@@ -394,7 +405,8 @@ namespace Civil3DIL.Core.CivilWrappers
             //Get all SubAssemblies in the document
             List<Subassembly> subassemblies = new List<Subassembly>();
             var transactionCommit = false;
-            using (var tr = GetTransaction(ref transactionCommit))
+            var tr = GetTransaction(ref transactionCommit);
+            using (transactionCommit ? tr : null)
             {
 
                 var civilDoc = CivilApplication.ActiveDocument;
@@ -416,8 +428,8 @@ namespace Civil3DIL.Core.CivilWrappers
 
         /// <summary>
         /// Reuses the top transaction if one exists so nested calls do not commit partial work;
-        /// transactionCommit tells the caller whether it owns, and must commit, the returned
-        /// transaction.
+        /// transactionCommit tells the caller whether it owns, and must commit and dispose, the
+        /// returned transaction.
         /// </summary>
         public Transaction GetTransaction(ref bool transactionCommit)
         {
@@ -441,7 +453,8 @@ namespace Civil3DIL.Core.CivilWrappers
         public void WriteRegApp(string p)
         {
             var transactionCommit = false;
-            using (var tr = GetTransaction(ref transactionCommit))
+            var tr = GetTransaction(ref transactionCommit);
+            using (transactionCommit ? tr : null)
             {
                 RegAppTable rat;
                 rat = tr.GetObject(Application.DocumentManager.MdiActiveDocument.Database.RegAppTableId, OpenMode.ForRead) as RegAppTable;

@@ -54,7 +54,9 @@ namespace Civil3DIL.RailSlop.ViewModel
                     var appliedAssambly = baseline.GetAppliedAssemblyAtStation(station);
                     var subAssemblies = appliedAssambly.GetAppliedSubassemblies().ToArray();
                     // Assumes the rail slope subassembly comes first and the pavement layers
-                    // second and third.
+                    // second and third; a station with fewer subassemblies is passed over.
+                    if (subAssemblies.Length < 3)
+                        continue;
                     var railSlopeAS=subAssemblies[0];
                     var parametrName = railSlopeAS.Parameters[1].KeyName;
                     var parametrValue = railSlopeAS.Parameters[1].ValueAsObject;
