@@ -113,6 +113,8 @@ namespace Autodesk.Civil.DatabaseServices
 
         public void ClearAdditionalStations() => _additionalStations.Clear();
 
+        public void DeleteStation(double station) => _additionalStations.Remove(station);
+
         public void Dispose()
         {
         }

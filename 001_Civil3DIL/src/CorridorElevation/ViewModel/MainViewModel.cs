@@ -328,7 +328,8 @@ namespace Civil3DIL.CorridorElevation.ViewModel
 		{
 			bool isNewTransaction = false;
 
-			using (var tr = CivilDBAccess.GetTransaction(ref isNewTransaction))
+			var tr = CivilDBAccess.GetTransaction(ref isNewTransaction);
+			using (isNewTransaction ? tr : null)
 			{
 				foreach (var corridor in CorridorList.Where(x => x.IsSelected))
 				{
@@ -343,7 +344,7 @@ namespace Civil3DIL.CorridorElevation.ViewModel
 						CivilDBAccess.DeleteByXData(appName, new List<string> { corridor.Name });
 					}
 
-					var oCorridor = CivilDBAccess.GetObjectById(OpenMode.ForRead, corridor.ObjectId) as Corridor;
+					var oCorridor = CivilDBAccess.GetObjectById(OpenMode.ForWrite, corridor.ObjectId) as Corridor;
 
 					if (oCorridor != null)
 					{
@@ -360,9 +361,9 @@ namespace Civil3DIL.CorridorElevation.ViewModel
 
 							foreach (BaselineRegion oBaselineRegion in oBaseline.BaselineRegions)
 							{
-								// Stations are cleared first so stations from an earlier run do
-								// not pile up with the new ones.
-								oBaselineRegion.ClearAdditionalStations();
+								// The user's own stations are noted first, so that only the
+								// stations added here are taken off again.
+								double[] userStations = oBaselineRegion.AdditionalStations();
 
 								CreateAdditionalStations(oBaselineRegion, oBaseline);
 
@@ -383,7 +384,7 @@ namespace Civil3DIL.CorridorElevation.ViewModel
 								}
 								catch
 								{
-									logErrorGetAssemblyAtStation += string.Format("", new string[] { });
+									logErrorGetAssemblyAtStation += string.Format("No applied assembly at station {0}." + Environment.NewLine, oBaselineRegion.StartStation);
 								}
 
 								// RegionEnd
@@ -394,10 +395,12 @@ namespace Civil3DIL.CorridorElevation.ViewModel
 								}
 								catch
 								{
-									logErrorGetAssemblyAtStation += string.Format("", new string[] { });
+									logErrorGetAssemblyAtStation += string.Format("No applied assembly at station {0}." + Environment.NewLine, oBaselineRegion.EndStation);
 								}
 
-								for (int z = 0; z < stationSorted.Length; z++)
+								// The first and last stations, 0.001 inside the region's start
+								// and end, are labelled above.
+								for (int z = 1; z < stationSorted.Length - 1; z++)
 								{
 									try
 									{
@@ -406,19 +409,23 @@ namespace Civil3DIL.CorridorElevation.ViewModel
 									}
 									catch
 									{
-										logErrorGetAssemblyAtStation += string.Format("", new string[] { });
+										logErrorGetAssemblyAtStation += string.Format("No applied assembly at station {0}." + Environment.NewLine, stationSorted[z]);
 									}
 								}
+								if (logErrorGetAssemblyAtStation.Length > 0)
+								{
+									Message(logErrorGetAssemblyAtStation);
+								}
 								// The temporary stations are taken off again, so the region keeps
-								// no extra stations after the command.
-								RemoveAdditionalStations(oBaselineRegion);
-								oAlignment.StationIndexIncrement = oldStationIndexIncrement;
+								// only the user's stations after the command.
+								RemoveAdditionalStations(oBaselineRegion, userStations);
 							}
+							oAlignment.StationIndexIncrement = oldStationIndexIncrement;
 						}
 					}
 				}
-				// The commit only happens when GetTransaction opened a new transaction. Otherwise
-				// the transaction belongs to the caller.
+				// The commit and dispose only happen when GetTransaction opened a new transaction.
+				// Otherwise the transaction belongs to the caller.
 				if (isNewTransaction)
 				{
 					tr.Commit();
@@ -660,6 +667,8 @@ namespace Civil3DIL.CorridorElevation.ViewModel
 
 					AddText(x, y, oOffsetPoint_Z_curr, defaultAngle, resultBufferXData);
 
+					oOffsetPoint_Z_prev = oOffsetPoint_Z_curr;
+					currOffset = adjustedOffset;
 				}
 			}
 			catch (Autodesk.Civil.CivilException ex)
@@ -672,9 +681,12 @@ namespace Civil3DIL.CorridorElevation.ViewModel
 			}
 		}
 
-		private void RemoveAdditionalStations(BaselineRegion oBaselineRegion)
+		private void RemoveAdditionalStations(BaselineRegion oBaselineRegion, double[] userStations)
 		{
-			oBaselineRegion.ClearAdditionalStations();
+			foreach (double station in oBaselineRegion.AdditionalStations().Except(userStations))
+			{
+				oBaselineRegion.DeleteStation(station);
+			}
 		}
 
 		/// <summary>
