@@ -1,9 +1,12 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
+using Example;
 using EVREDOR.CADClient;
 using EVREDOR.COM;
 using EVREDOR.COM.Pub;
 using Xunit;
+using Application = Autodesk.AutoCAD.ApplicationServices.Application;
 
 namespace Tests
 {
@@ -13,6 +16,13 @@ namespace Tests
         public void LoadingThePluginQueuesTheTeamStart()
         {
             Assert.EndsWith("Team3FTStart ", Output);
+
+            // Loaded with no drawing open, it queues the start to the first drawing opened.
+            Application.DocumentManager.MdiActiveDocument.CloseAndDiscard();
+            new PluginHost().Load(typeof(CadPlugin).Assembly);
+            Assert.Single(Regex.Matches(Output, "Team3FTStart "));
+            Sample.Open();
+            Assert.Equal(2, Regex.Matches(Output, "Team3FTStart ").Count);
         }
 
         [Fact]

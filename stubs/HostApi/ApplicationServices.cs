@@ -30,14 +30,29 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public class DocumentCollection
     {
-        public Document MdiActiveDocument { get; private set; }
+        public Document MdiActiveDocument { get; internal set; }
+
+        public event DocumentCollectionEventHandler DocumentActivated;
 
         /// <summary>Opens a new, empty drawing under the given name and makes it the active one.</summary>
         public Document Add(string fileName)
         {
             MdiActiveDocument = new Document(new Database(fileName));
+            DocumentActivated?.Invoke(this, new DocumentCollectionEventArgs(MdiActiveDocument));
             return MdiActiveDocument;
         }
+    }
+
+    public delegate void DocumentCollectionEventHandler(object sender, DocumentCollectionEventArgs e);
+
+    public class DocumentCollectionEventArgs : EventArgs
+    {
+        internal DocumentCollectionEventArgs(Document document)
+        {
+            Document = document;
+        }
+
+        public Document Document { get; }
     }
 
     public class Document
@@ -50,6 +65,15 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public Database Database { get; }
         public Editor Editor { get; }
+
+        /// <summary>Closes the drawing without saving; no drawing is active after it.</summary>
+        public void CloseAndDiscard()
+        {
+            if (Core.Application.DocumentManager.MdiActiveDocument == this)
+            {
+                Core.Application.DocumentManager.MdiActiveDocument = null;
+            }
+        }
 
         /// <summary>Queues the text as typed input; here it is echoed to standard output.</summary>
         public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand)

@@ -83,7 +83,7 @@ namespace EVREDOR.CADClient
                 WinFormDialogHost winFormDialogHost = new WinFormDialogHost();
                 winFormDialogHost.Text = "EVREDOR";
                 // A non-null host is passed, so the centring in CreateHostWindow is not used here.
-                // The returned view model may be null if view setup failed.
+                // A failed view setup throws to the catch below.
                 HostVM hostVM = SetHostViewChild(winFormDialogHost, false);
                 ShowModelessDialog(winFormDialogHost);
             }
@@ -248,8 +248,8 @@ namespace EVREDOR.CADClient
             catch (System.Exception e)
             {
 
-                // Failures are swallowed. Callers must handle a null view model.
-                return null;
+                // Failures go to the caller, which reports them.
+                throw;
             }
         }
 
@@ -309,8 +309,10 @@ namespace EVREDOR.CADClient
         {
 
             IntPtr cadHwnd = Autodesk.AutoCAD.ApplicationServices.Application.MainWindow.Handle;
-            System.Windows.Forms.NativeWindow win = System.Windows.Forms.NativeWindow.FromHandle(cadHwnd);
+            System.Windows.Forms.NativeWindow win = new System.Windows.Forms.NativeWindow();
+            win.AssignHandle(cadHwnd);
             hostDialogWindow.Show(win);
+            win.ReleaseHandle();
             hostDialogWindow.BringToFront();
         }
 

@@ -12,12 +12,21 @@ namespace EVREDOR.CADClient
     public class CadPlugin : IExtensionApplication
     {
         /// <summary>
-        /// The trailing space acts as Enter so Team3FTStart runs. This needs an active document at
-        /// load time.
+        /// The trailing space acts as Enter so Team3FTStart runs. With no drawing open at load
+        /// time, it is sent to the first drawing that becomes active.
         /// </summary>
         public void Initialize()
         {
-            CADApp.DocumentManager.MdiActiveDocument.SendStringToExecute("Team3FTStart ", false, false, false);
+            if (CADApp.DocumentManager.MdiActiveDocument == null)
+                CADApp.DocumentManager.DocumentActivated += OnDocumentActivated;
+            else
+                CADApp.DocumentManager.MdiActiveDocument.SendStringToExecute("Team3FTStart ", false, false, false);
+        }
+
+        private void OnDocumentActivated(object sender, DocumentCollectionEventArgs e)
+        {
+            CADApp.DocumentManager.DocumentActivated -= OnDocumentActivated;
+            e.Document.SendStringToExecute("Team3FTStart ", false, false, false);
         }
 
         public void Terminate()
