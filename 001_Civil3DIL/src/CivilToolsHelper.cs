@@ -87,7 +87,7 @@ namespace Civil3DIL
 
                                         for (int cX = baselineRegion.AppliedAssemblies.Count; aa < cX; aa++)
                                         {
-                                            double aac = (double)applAssStatA[aa];
+                                            double aac = applAssStatA[aa];
                                             // Scaling by 100 and rounding compares stations to
                                             // two decimal places, e.g. station 250.00 with
                                             // increment 25 gives 25000 % 2500 = 0, so
@@ -161,8 +161,8 @@ string cExtLink, string cLayer, double textHeight, List<string> SubAssList, bool
             // The reg-app must exist before its name is used as a 1001 group code in extended
             // data.
             WriteRegApp("RDVCORRELEV");
-            SectionRB.Add(new TypedValue(1001, "RDVCORRELEV"));
-            SectionRB.Add(new TypedValue(1001, cName));          // name of the corridor
+            SectionRB.Add(new TypedValue((int)DxfCode.ExtendedDataRegAppName, "RDVCORRELEV"));
+            SectionRB.Add(new TypedValue((int)DxfCode.ExtendedDataRegAppName, cName));          // name of the corridor
 
 
 
@@ -170,7 +170,7 @@ string cExtLink, string cLayer, double textHeight, List<string> SubAssList, bool
             {
                 for (int cc = 0; cc < aAssambly.GetAppliedSubassemblies().Count; cc++)
                 {
-                    AppliedSubassembly oSub = (AppliedSubassembly)aAssambly.GetAppliedSubassemblies()[cc];
+                    AppliedSubassembly oSub = aAssambly.GetAppliedSubassemblies()[cc];
                     Subassembly sSub = (Subassembly)tr.GetObject(oSub.SubassemblyId, OpenMode.ForRead);
 
                     if (CheckSubList(sSub.Name, SubAssList, chkSubFullNames) == true)
@@ -198,7 +198,6 @@ string cExtLink, string cLayer, double textHeight, List<string> SubAssList, bool
 
                                         Point3d mPoint = oLink1.CalculatedPoints.ElementAt(mm).StationOffsetElevationToBaseline;
                                         Point3d selPoint1 = oBaseLine.StationOffsetElevationToXYZ(mPoint);
-                                        double dMaxX = mPoint.Y;
                                         // Nudges each offset by 1e-6 toward the link's mean
                                         // offset.
                                         if (mPoint[1] > dAvg)
@@ -375,12 +374,11 @@ string cExtLink, string cLayer, double textHeight, List<string> SubAssList, bool
         {
 
             bool retValue = false;
-            bool bFullNames = chkSubFullNames;
             foreach (string cComp1 in SubAssList)
             {
                 string cComp = cComp1.ToUpper();
                 cSubName = cSubName.ToUpper();
-                if (bFullNames == true)
+                if (chkSubFullNames == true)
                 {
                     if (cSubName == cComp)
                     {
@@ -504,17 +502,15 @@ string cExtLink, string cLayer, double textHeight, List<string> SubAssList, bool
                                                                                                Application.DocumentManager.MdiActiveDocument.Database.LayerTableId,
                                                                  OpenMode.ForRead) as LayerTable;
 
-                    string sLayerName = name;
-
                     // Create our new layer table record...
 
-                    if (acLyrTbl.Has(sLayerName) == false)
+                    if (acLyrTbl.Has(name) == false)
                     {
                         LayerTableRecord acLyrTblRec = new LayerTableRecord();
 
                         // Assign the layer the ACI color 1 and a name
                         acLyrTblRec.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByAci, 1);
-                        acLyrTblRec.Name = sLayerName;
+                        acLyrTblRec.Name = name;
                         // Upgrade the Layer table for write
                         acLyrTbl.UpgradeOpen();
 

@@ -48,9 +48,8 @@ namespace Civil3DIL.RailSlop.ViewModel
             {
                 var baselineStations=baseline.SortedStations();
 
-                foreach (double sortedStation in baselineStations)
+                foreach (double station in baselineStations)
                 {
-                    var station = sortedStation;
                     var appliedAssambly = baseline.GetAppliedAssemblyAtStation(station);
                     var subAssemblies = appliedAssambly.GetAppliedSubassemblies().ToArray();
                     // Assumes the rail slope subassembly comes first and the pavement layers
