@@ -594,7 +594,7 @@ namespace Civil3DIL.CorridorElevation.ViewModel
 
 				// PointLocation is only called while the station minus 0.01 is before the
 				// alignment end. Past that point x and y stay −1 and the angle stays π/2, so the
-				// rotation at 539 comes out as 2π.
+				// rotation below comes out as 2π.
 				if (currentAppliedAssemblyStation - 0.01 < oAlignment.EndingStation)
 				{
 					oAlignment.PointLocation(currentAppliedAssemblyStation, 0, 0, ref x, ref y, ref defaultAngle);
@@ -662,8 +662,6 @@ namespace Civil3DIL.CorridorElevation.ViewModel
 					// PointLocation gives only x and y here. The label's Z is set to the point
 					// elevation in AddText.
 					oAlignment.PointLocation(currentAppliedAssemblyStation, adjustedOffset, ref x, ref y);
-
-					var oPoint = new Point3d(x, y, oOffsetPoint_Z_curr.dZ);
 
 					AddText(x, y, oOffsetPoint_Z_curr, defaultAngle, resultBufferXData);
 
@@ -909,17 +907,17 @@ namespace Civil3DIL.CorridorElevation.ViewModel
 			{
 				LayerNames.Add(el);
 			}
-			var csEnvironmentVariable = "SEC_ELEV";
+			var elevationLayerName = "SEC_ELEV";
 
-			if (!LayerNames.Contains(csEnvironmentVariable))
+			if (!LayerNames.Contains(elevationLayerName))
 			{
-				CivilDBAccess.CreateLayer(csEnvironmentVariable, 7, false);
-				LayerNames.Add(csEnvironmentVariable);
+				CivilDBAccess.CreateLayer(elevationLayerName, 7, false);
+				LayerNames.Add(elevationLayerName);
 			}
 
-			if (LayerNames.Contains(csEnvironmentVariable))
+			if (LayerNames.Contains(elevationLayerName))
 			{
-				var _index = LayerNames.IndexOf(csEnvironmentVariable);
+				var _index = LayerNames.IndexOf(elevationLayerName);
 				if (_index >= 0)
 				{
 					CurrentLayer = LayerNames.ElementAt(_index);
