@@ -378,7 +378,7 @@ namespace Civil3DIL.Core.CivilWrappers
                                             subassemblies.Add(subassemblyObject);
                                         }
                                     }
-                                    catch (Exception e)
+                                    catch (Exception)
                                     {
 
                                     }

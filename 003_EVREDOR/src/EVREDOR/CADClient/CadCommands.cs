@@ -84,7 +84,7 @@ namespace EVREDOR.CADClient
                 winFormDialogHost.Text = "EVREDOR";
                 // A non-null host is passed, so the centring in CreateHostWindow is not used here.
                 // A failed view setup throws to the catch below.
-                HostVM hostVM = SetHostViewChild(winFormDialogHost, false);
+                SetHostViewChild(winFormDialogHost, false);
                 ShowModelessDialog(winFormDialogHost);
             }
             catch (System.Exception e)
@@ -245,7 +245,7 @@ namespace EVREDOR.CADClient
                 winFormDialogHost.SetCurrentView(column);
                 return hostVM;
             }
-            catch (System.Exception e)
+            catch (System.Exception)
             {
 
                 // Failures go to the caller, which reports them.

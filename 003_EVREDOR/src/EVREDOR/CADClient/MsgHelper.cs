@@ -59,8 +59,7 @@ namespace EVREDOR.CADClient
         {
             // Comes from iHistory rather than the INI file, so it can differ from the versions
             // shown in the About text.
-            var version_string = iHistory.iVersion;
-            return version_string;
+            return iHistory.iVersion;
         }
     }
 }
