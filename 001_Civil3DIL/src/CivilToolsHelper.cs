@@ -23,7 +23,7 @@ namespace Civil3DIL
         {
 
             Transaction tr = null;
-            ObjectId oBlockId = ObjectId.Null; // block ID
+            ObjectId oCorridorId = ObjectId.Null; // corridor ID
             bool bOpenedtrans = false;
             try
             {
@@ -63,9 +63,9 @@ namespace Civil3DIL
                         {
                             // Throws when no corridor has this name; the catch below reports that
                             // in a message box.
-                            oBlockId = cColl[cName];
+                            oCorridorId = cColl[cName];
                             Corridor corridor =
-                            oBlockId.GetObject(OpenMode.ForRead) as Corridor;
+                            oCorridorId.GetObject(OpenMode.ForRead) as Corridor;
                             if (corridor != null)
                             {
                                 BaselineCollection baselines = corridor.Baselines;

@@ -295,8 +295,8 @@ namespace Civil3DIL.Core.CivilWrappers
                 {
                     return entity;
                 }
-                ObjectId profileViewId = per.ObjectId;
-                entity = profileViewId.GetObject(mode) as Entity;
+                ObjectId entityId = per.ObjectId;
+                entity = entityId.GetObject(mode) as Entity;
 
                 if (transactionCommit)
                     tr.Commit();

@@ -274,12 +274,12 @@ namespace EVREDOR.CADClient
             UIForm.Width = 515;
 
             //logic: left,top = center of cad window - half of dialog size
-            (int wHalf, int hHalf) = (Convert.ToInt32(cadWinPoint.X + cadWinSize.Width / 2),
+            (int cadCenterX, int cadCenterY) = (Convert.ToInt32(cadWinPoint.X + cadWinSize.Width / 2),
                 Convert.ToInt32(cadWinPoint.Y + cadWinSize.Height / 2));
 
-            int left = CalculateLocationLeft(wHalf,
+            int left = CalculateLocationLeft(cadCenterX,
                 UIForm.Width / 2);
-            int top = CalculateLocationTop(hHalf,
+            int top = CalculateLocationTop(cadCenterY,
                 UIForm.Height / 2);
 
             UIForm.Left = left;
