@@ -5,12 +5,12 @@ namespace EmbeddedResources
 {
 	internal partial class Base64Decoder
 	{
-		internal static string DecodeBase64(string e)
+		internal static string DecodeBase64(string base64)
 		{
-			byte[] t = Convert.FromBase64String(e);
+			byte[] bytes = Convert.FromBase64String(base64);
 
 			// Bytes are read as UTF-16 little-endian, so odd byte counts lose the last byte.
-			return Encoding.Unicode.GetString(t, 0, t.Length);
+			return Encoding.Unicode.GetString(bytes, 0, bytes.Length);
 		}
 	}
 }
