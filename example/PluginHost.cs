@@ -56,7 +56,7 @@ namespace Example
 
         /// <summary>
         /// "(name arg ...)" calls a LISP function with text arguments and prints what it returns;
-        /// any other line runs the command of that name. A job's error is printed, not thrown.
+        /// any other line runs the command of that name. An error of the call is printed, not thrown.
         /// </summary>
         public void Run(string line)
         {
